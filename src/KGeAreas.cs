@@ -343,11 +343,11 @@ namespace KGeAreasBD
             }
             catch (System.TimeoutException e)
             {
-                // A timeout is not raised as an error. It returns 0 with the timeout text as the
-                // error message, and 0 is the code that InicializaServer treats as success.
+                // A timeout is not raised as an error. It returns -1, a failure code no server
+                // sends, with the timeout text as the error message.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return -1;
             }
             catch (System.Exception ex)
             {
