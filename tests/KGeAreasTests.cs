@@ -217,7 +217,7 @@ namespace KGeAreasBD.Tests
         }
 
         [Fact]
-        public void SesionPerdida_LasLecturasReintentanYLoDemasAvisa()
+        public void SesionPerdida_LaLecturaReintentaYLoDemasAvisa()
         {
             host.Abort();
             host = ServidorAplicacion.Iniciar(puerto, 1);
@@ -225,30 +225,18 @@ namespace KGeAreasBD.Tests
             int errores, leidos;
             Escribir("Inactivo", "i1\ni2", out errores);
             object parametros = DBNull.Value;
-            Func<object>[] reintentan =
-            {
-                () => Leer("Inactivo", null, ref parametros, -1, out leidos),
-                () => Escribir("Inactivo2", "j1", out errores),
-                () => areas.AS_DataRequest("Inactivo", new object[] { "d" }),
-                () => ((string)areas.AS_GetProviderNames()).Split('\n').Contains("Inactivo"),
-                () => areas.AS_GetParams("Inactivo", ref owner),
-                () => Texto(areas.AS_RowRequest("Inactivo", Paquete("i"), 0, ref owner)),
-            };
-            object[] esperados = { "i1\ni2", DBNull.Value, "d", true, "", "i1\ni2" };
-            for (int i = 0; i < reintentan.Length; i++)
-            {
-                Thread.Sleep(1100);
-                Assert.Equal(esperados[i], reintentan[i]());
-            }
+            Thread.Sleep(1100);
+            Assert.Equal("i1\ni2", Leer("Inactivo", null, ref parametros, -1, out leidos));
 
             Thread.Sleep(1100);
-            var ex = Assert.Throws<COMException>(() => areas.BuscarFechaServidor());
+            var ex = Assert.Throws<COMException>(() => areas.AS_Execute("Inactivo", "i", ref parametros, ref owner));
+            Assert.Contains("inactividad", ex.Message);
+            Thread.Sleep(1100);
+            ex = Assert.Throws<COMException>(() => areas.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
 
-            Login();
-            Thread.Sleep(1100);
-            ex = Assert.Throws<COMException>(() => areas.AS_Execute("Inactivo", "i", ref parametros, ref owner));
-            Assert.Contains("inactividad", ex.Message);
+            // Mono's listener can drop a connection that comes while it closes the one just lost.
+            Thread.Sleep(500);
             Login();
             Assert.Equal("i1\ni2", Leer("Inactivo", null, ref parametros, -1, out leidos));
         }

@@ -45,6 +45,9 @@ namespace AppServer
             host.AddServiceEndpoint(typeof(IKGeAreasWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + puerto + "/IKGeAreasWCF");
             host.Description.Behaviors.Add(new SesionVencida());
+            // A client that reconnects leaves its old session open, and Mono accepts no more
+            // sessions than the lower of these two limits (10 and 16 by default).
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 100, MaxConcurrentCalls = 100 });
             host.Open();
             return host;
         }
