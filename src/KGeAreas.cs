@@ -49,12 +49,14 @@ namespace KGeAreasBD
         }
         /// <summary>
         /// The values are stored so InicializaServer can rebuild the same channel after a lost
-        /// connection. Every call replaces the channel without closing the old one.
+        /// connection. A faulted old channel is aborted; any other is replaced without closing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null && ((System.ServiceModel.IClientChannel)com).State == CommunicationState.Faulted)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKGeAreasWCF>(valueA, valueB).Channel;
         }
 
@@ -567,7 +569,7 @@ namespace KGeAreasBD
 
         /// <summary>
         /// A faulted channel has to be aborted, because Close on it throws. Any other state is
-        /// closed.
+        /// closed, and aborted when Close fails or times out.
         /// </summary>
         public void Dispose()
         {
@@ -578,7 +580,20 @@ namespace KGeAreasBD
                     ((System.ServiceModel.IClientChannel)com).Abort();
                 }
                 else
-                    ((System.ServiceModel.IClientChannel)com).Close();
+                {
+                    try
+                    {
+                        ((System.ServiceModel.IClientChannel)com).Close();
+                    }
+                    catch (System.ServiceModel.CommunicationException)
+                    {
+                        ((System.ServiceModel.IClientChannel)com).Abort();
+                    }
+                    catch (System.TimeoutException)
+                    {
+                        ((System.ServiceModel.IClientChannel)com).Abort();
+                    }
+                }
             }
         }
     }
