@@ -13,7 +13,7 @@ namespace KGeAreasBD
     {
         #region Generados por COM to C# WCF
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
 
 
         /// <summary>

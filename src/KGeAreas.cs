@@ -25,8 +25,8 @@ namespace KGeAreasBD
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         string Message= "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KGeAreas()
@@ -39,7 +39,7 @@ namespace KGeAreasBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // The login output overwrites g_data_out and g_Txterror, so only the most recent login
             // result is kept.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
@@ -51,13 +51,13 @@ namespace KGeAreasBD
         /// The values are stored so InicializaServer can rebuild the same channel after a lost
         /// connection. A faulted old channel is aborted; any other is replaced without closing it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             if (com != null && ((System.ServiceModel.IClientChannel)com).State == CommunicationState.Faulted)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKGeAreasWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKGeAreasWCF>(servidor, puerto).Channel;
         }
 
         #endregion

@@ -4,16 +4,16 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds the client channel to the application server: net.tcp without security, at
-    /// net.tcp://{valueA}:{valueB}/{contract name}. valueA is the host, valueB the port.
+    /// net.tcp://{servidor}:{puerto}/{contract name}.
     /// </summary>
     public class ServiceWrapper<T>
     {
         ChannelFactory<T> factory;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
         }
 
         public T Channel
