@@ -122,7 +122,7 @@ namespace KGeAreasBD
             object[] Params2;
             // A caller's array is passed as it is. Any other single value is wrapped, so 5 is sent
             // as [5].
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 Params2 = (object[])Params;
             }
@@ -482,8 +482,7 @@ namespace KGeAreasBD
             try
             {
                 object[] input = (object[])pDataIN;
-                int output = com.GenerarRMT(input);
-                return output;
+                return com.GenerarRMT(input);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -538,8 +537,7 @@ namespace KGeAreasBD
             try
             {
                 object[] input = (object[])pDataIN;
-                // This array is only a placeholder, because the out argument always replaces it.
-                object[] data = new object[1];
+                object[] data;
                 int ret = com.EjecutarSQL(input, out data, out pStError);
                 pDataOUT = data;
                 return ret;
