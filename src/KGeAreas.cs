@@ -372,9 +372,9 @@ namespace KGeAreasBD
             }
             try
             {
-                object[] dataOuput;
-                int res = com.Generic(dataInput, out dataOuput);
-                pDataOUT = dataOuput;
+                object[] dataOutput;
+                int res = com.Generic(dataInput, out dataOutput);
+                pDataOUT = dataOutput;
                 return res;
 
             }
