@@ -16,7 +16,7 @@ using Xunit;
 namespace KGeAreasBD.Tests
 {
     /// <summary>
-    /// Each job through KGeAreas, as a desktop program uses it, against the stand-in server
+    /// Each service of KGeAreas, as a desktop program uses it, against the stand-in server
     /// started in-process on a free loopback port.
     /// </summary>
     public class KGeAreasTests : IDisposable
